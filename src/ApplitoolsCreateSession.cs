@@ -1,6 +1,7 @@
 using Sellevia.Automation.AutomationInstructions.Dynamic.Values;
 using Sellevia.Automation.Creation;
 using Sellevia.Automation.Engines;
+using Sellevia.Automation.Engines.SpecialExecutionTasks;
 using Sellevia.Automation.Engines.SpecialExecutionTasks.Attributes;
 using Sellevia.Automation.AutomationInstructions.TestActions;
 using Sellevia.Automation.Resources;
