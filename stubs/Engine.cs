@@ -123,7 +123,7 @@ namespace Sellevia.Automation.AutomationInstructions.TestActions
                 Parameters.Add(parameter);
                 return;
             }
-            Parameter group = Parameters.Find(p => p.Name == path[0]);
+            Parameter group = Parameter.Find(Parameters, path[0], true, null);
             if (group == null)
             {
                 group = new Parameter(path[0], ActionMode.Select, null);
