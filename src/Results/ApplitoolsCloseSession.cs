@@ -54,6 +54,11 @@ namespace Sellevia.Automation.SpecialExecutionTasks.Results
                 // default.
                 return new EyeVerifyFailedActionResult(ex.TestResults, "Failed test ended.", FailReason.Technical);
             }
+            finally
+            {
+                // The removed resource is released whether the close passed, failed or threw.
+                testadapter.Dispose();
+            }
         }
     }
 }
