@@ -72,20 +72,20 @@ namespace Sellevia.Automation.SpecialExecutionTasks
         {
             // The outer parameter is named for screenshot settings and only groups the offset,
             // wait and directory children; a missing group leaves those three null.
-            IParameter keepOriginalPixelDensityParameter = testAction.GetParameter("Screenshot Settings", true, new[] { ActionMode.Input, ActionMode.Select });
-            IParameter offsetTopParameter = keepOriginalPixelDensityParameter?.GetChildParameter("Header Offset", true, new[] { ActionMode.Input });
-            IParameter offsetBottomParameter = keepOriginalPixelDensityParameter?.GetChildParameter("Footer Offset", true, new[] { ActionMode.Input });
-            IParameter waitAfterScroll = keepOriginalPixelDensityParameter?.GetChildParameter("Wait after Scrolling", true, new[] { ActionMode.Input });
+            IParameter screenshotSettingsParameter = testAction.GetParameter("Screenshot Settings", true, new[] { ActionMode.Input, ActionMode.Select });
+            IParameter offsetTopParameter = screenshotSettingsParameter?.GetChildParameter("Header Offset", true, new[] { ActionMode.Input });
+            IParameter offsetBottomParameter = screenshotSettingsParameter?.GetChildParameter("Footer Offset", true, new[] { ActionMode.Input });
+            IParameter waitAfterScrollParameter = screenshotSettingsParameter?.GetChildParameter("Wait after Scrolling", true, new[] { ActionMode.Input });
             // The directory is looked up under the screenshot group first and falls back to a
             // top-level parameter of the same name, so either placement works.
-            IParameter screenshotDirectoryParameter = keepOriginalPixelDensityParameter?.GetChildParameter("Local Screenshot Directory", true, new[] { ActionMode.Input }) ?? testAction?.GetParameter("Local Screenshot Directory", true, new[] { ActionMode.Input });
+            IParameter screenshotDirectoryParameter = screenshotSettingsParameter?.GetChildParameter("Local Screenshot Directory", true, new[] { ActionMode.Input }) ?? testAction?.GetParameter("Local Screenshot Directory", true, new[] { ActionMode.Input });
 
             ScreenshotSettings screenshotSettings = new ScreenshotSettings()
             {
                 ScreenshotDirectory = screenshotDirectoryParameter?.GetAsInputValue().Value,
                 OffsetTop = offsetTopParameter?.GetAsInputValue().Value,
                 OffsetBottom = offsetBottomParameter?.GetAsInputValue().Value,
-                WaitAfterScroll = int.TryParse(waitAfterScroll?.GetAsInputValue().Value, out int time) ? time : -1
+                WaitAfterScroll = int.TryParse(waitAfterScrollParameter?.GetAsInputValue().Value, out int time) ? time : -1
             };
             return screenshotSettings;
         }
