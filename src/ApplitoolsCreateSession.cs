@@ -112,7 +112,7 @@ namespace Sellevia.Automation.SpecialExecutionTasks
 
             string domain = domainParameter?.GetAsInputValue().Value ?? string.Empty;
             string username = usernameParameter?.GetAsInputValue().Value ?? string.Empty;
-            string passsword = passwordParameter?.GetAsInputValue().Value ?? string.Empty;
+            string password = passwordParameter?.GetAsInputValue().Value ?? string.Empty;
 
 
             // new Uri throws on a relative or malformed address, failing the whole step.
@@ -123,9 +123,9 @@ namespace Sellevia.Automation.SpecialExecutionTasks
 
             // Credentials are set only when both username and password are non-empty; the domain
             // may stay empty.
-            if (!string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(passsword))
+            if (!string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(password))
             {
-                webProxy.Credentials = new NetworkCredential(username, passsword, domain);
+                webProxy.Credentials = new NetworkCredential(username, password, domain);
             }
             return webProxy;
         }
