@@ -24,7 +24,7 @@ namespace Sellevia.Automation.SpecialExecutionTasks.Results
 
             // The session is taken out of the shared resources before closing, so a second close
             // of the same name reports not found even if the close below throws.
-            if (!ResourceManager.Instance.TryRemove(param.GetAsInputValue().Value, out ApplitoolsEyesResource testadapter))
+            if (!ResourceManager.Instance.TryRemove(param.GetAsInputValue().Value, out ApplitoolsEyesResource eyesResource))
             {
                 //not found? set fail message
                 testAction.SetResultForParameter(param, new NotFoundFailedActionResult("Resource was not found"));
@@ -36,7 +36,7 @@ namespace Sellevia.Automation.SpecialExecutionTasks.Results
             {
                 // Close throws for new, differing or failed tests; only a normal return counts as
                 // passed.
-                var result = testadapter.Eyes.Close();
+                var result = eyesResource.Eyes.Close();
                 return new EyeVerifyPassedActionResult(result);
             }
             catch (NewTestException ex)
@@ -57,7 +57,7 @@ namespace Sellevia.Automation.SpecialExecutionTasks.Results
             finally
             {
                 // The removed resource is released whether the close passed, failed or threw.
-                testadapter.Dispose();
+                eyesResource.Dispose();
             }
         }
     }
