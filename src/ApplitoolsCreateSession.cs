@@ -52,7 +52,7 @@ namespace Sellevia.Automation.SpecialExecutionTasks
             IParameter viewportWidthParameter = viewportParameter?.GetChildParameter("Width", false, new[] { ActionMode.Input });
             IParameter viewportHeightParameter = viewportParameter?.GetChildParameter("Height", false, new[] { ActionMode.Input });
 
-            ApplitoolsEyesSettings eyesSettings = new ApplitoolsEyesSettings
+            return new ApplitoolsEyesSettings
             {
                 ServerUrl = serverUrlParameter?.GetAsInputValue()?.Value,
                 ApiKey = apiKeyParameter?.GetAsInputValue().Value,
@@ -65,7 +65,6 @@ namespace Sellevia.Automation.SpecialExecutionTasks
                     : new Size(int.Parse(viewportWidthParameter?.GetAsInputValue().Value ?? string.Empty),
                         int.Parse(viewportHeightParameter?.GetAsInputValue().Value ?? string.Empty))
             };
-            return eyesSettings;
         }
 
         protected ScreenshotSettings GetScreenshotSettingsFromParameters(ISpecialExecutionTaskTestAction testAction)
@@ -80,14 +79,13 @@ namespace Sellevia.Automation.SpecialExecutionTasks
             // top-level parameter of the same name, so either placement works.
             IParameter screenshotDirectoryParameter = screenshotSettingsParameter?.GetChildParameter("Local Screenshot Directory", true, new[] { ActionMode.Input }) ?? testAction?.GetParameter("Local Screenshot Directory", true, new[] { ActionMode.Input });
 
-            ScreenshotSettings screenshotSettings = new ScreenshotSettings()
+            return new ScreenshotSettings()
             {
                 ScreenshotDirectory = screenshotDirectoryParameter?.GetAsInputValue().Value,
                 OffsetTop = offsetTopParameter?.GetAsInputValue().Value,
                 OffsetBottom = offsetBottomParameter?.GetAsInputValue().Value,
                 WaitAfterScroll = int.TryParse(waitAfterScrollParameter?.GetAsInputValue().Value, out int time) ? time : -1
             };
-            return screenshotSettings;
         }
 
         protected WebProxy GetWebProxyFromParameters(ISpecialExecutionTaskTestAction testAction)

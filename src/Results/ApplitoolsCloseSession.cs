@@ -36,8 +36,7 @@ namespace Sellevia.Automation.SpecialExecutionTasks.Results
             {
                 // Close throws for new, differing or failed tests; only a normal return counts as
                 // passed.
-                var result = eyesResource.Eyes.Close();
-                return new EyeVerifyPassedActionResult(result);
+                return new EyeVerifyPassedActionResult(eyesResource.Eyes.Close());
             }
             catch (NewTestException ex)
             {
